@@ -8,7 +8,6 @@ using Microsoft.Phone.Controls;
 using System.Windows.Navigation;
 using System.Collections.Generic;
 using System.Text;
-using BusyIndicationControl;
 using System.Runtime.Serialization.Json;
 using System.IO.IsolatedStorage;
 
