@@ -13,6 +13,7 @@ namespace PhoneApp5
     public partial class zDetail : PhoneApplicationPage
     {
         private string start="", zhong="", end="";
+        private bool headShown;
 
         public zDetail()
         {
@@ -31,10 +32,14 @@ namespace PhoneApp5
             // to keep rows from piling up.
             One.Children.Clear();
             One.RowDefinitions.Clear();
+            Two.Children.Clear();
+            Two.RowDefinitions.Clear();
 
             // The headings are added to LayoutRoot, not to One or Two, so they are not cleared by
-            // the lines above.
-            HeadTxtShow(start, zhong, end);
+            // the lines above; they are added on the first Loaded only.
+            if (!headShown)
+                HeadTxtShow(start, zhong, end);
+            headShown = true;
 
             GetData();
         }
