@@ -38,7 +38,7 @@ namespace PhoneHost
             }
             catch (Exception ex)
             {
-                Console.WriteLine("The app closed on an unhandled exception: " + ex.GetBaseException());
+                Console.WriteLine("The app closed on an unhandled exception: " + ex.GetBaseException().GetType().FullName + ": " + ex.GetBaseException().Message);
                 return 1;
             }
         }
