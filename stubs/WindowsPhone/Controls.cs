@@ -12,7 +12,6 @@ namespace System.Windows.Controls
         public FontFamily FontFamily { get; set; }
         public double FontSize { get; set; }
         public Brush Foreground { get; set; }
-        public Brush Background { get; set; }
         public HorizontalAlignment HorizontalContentAlignment { get; set; }
         public VerticalAlignment VerticalContentAlignment { get; set; }
     }

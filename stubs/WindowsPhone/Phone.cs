@@ -13,25 +13,15 @@ namespace System.Windows.Navigation
 {
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(Uri uri, object content)
-        {
-            Uri = uri;
-            Content = content;
-        }
-
-        public Uri Uri { get; }
-        public object Content { get; }
     }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception)
+        public NavigationFailedEventArgs(Exception exception)
         {
-            Uri = uri;
             Exception = exception;
         }
 
-        public Uri Uri { get; }
         public Exception Exception { get; }
         public bool Handled { get; set; }
     }
@@ -119,7 +109,7 @@ namespace Microsoft.Phone.Controls
             }
             catch (Exception ex)
             {
-                var failed = new NavigationFailedEventArgs(source, ex.GetBaseException());
+                var failed = new NavigationFailedEventArgs(ex.GetBaseException());
                 NavigationFailed?.Invoke(this, failed);
                 if (failed.Handled)
                     return;
@@ -136,7 +126,7 @@ namespace Microsoft.Phone.Controls
         {
             Content = page;
             CurrentSource = page.Source;
-            Navigated?.Invoke(this, new NavigationEventArgs(CurrentSource, page));
+            Navigated?.Invoke(this, new NavigationEventArgs());
             page.OnLoaded();
         }
     }
