@@ -103,6 +103,11 @@ namespace RailwayService
             return to.ArrivalMinute - from.DepartureMinute;
         }
 
+        private static int? Kilometres(Stop from, Stop to)
+        {
+            return to.Kilometres - from.Kilometres;
+        }
+
         private static string Span(int? minutes, string hours, string rest)
         {
             return minutes == null ? null : (minutes >= 60 ? minutes / 60 + hours : "") + minutes % 60 + rest;
@@ -119,7 +124,7 @@ namespace RailwayService
             var legs = Legs(start, end);
             if (legs.Count > 0)
                 return string.Concat(legs.Select(l => l.Train.Number + "\n" + l.Train.Type + "|" + start + "\n" + end + "|" + Known(l.From.Departure) + "|"
-                    + Known(l.To.Arrival) + "|" + string.Join("\n", fares.Select(f => f.SeatClass + ":" + (f.Rate * (l.To.Kilometres - l.From.Kilometres))?.ToString("0.0", CultureInfo.InvariantCulture) + "元")) + "|@\n"));
+                    + Known(l.To.Arrival) + "|" + string.Join("\n", fares.Select(f => f.SeatClass + ":" + (f.Rate * Kilometres(l.From, l.To))?.ToString("0.0", CultureInfo.InvariantCulture) + "元")) + "|@\n"));
             var routes = (from middle in trains.SelectMany(t => t.Stops).Select(s => s.Station).Distinct()
                           let first = Legs(start, middle)
                           let second = Legs(middle, end)
@@ -127,7 +132,7 @@ namespace RailwayService
                           select new
                           {
                               Middle = middle,
-                              Kilometres = first.Min(l => l.To.Kilometres - l.From.Kilometres) + second.Min(l => l.To.Kilometres - l.From.Kilometres),
+                              Kilometres = first.Min(l => Kilometres(l.From, l.To)) + second.Min(l => Kilometres(l.From, l.To)),
                               Minutes = first.Min(l => Minutes(l.From, l.To)) + second.Min(l => Minutes(l.From, l.To)),
                           }).OrderBy(r => r.Kilometres).ToList();
             if (routes.Count == 0)
@@ -144,7 +149,7 @@ namespace RailwayService
         private string LegTrains(string from, string to)
         {
             return string.Concat(Legs(from, to).Select(l => l.Train.Number + "|" + l.Train.Type + "|" + Known(l.From.Departure) + "|" + Known(l.To.Arrival) + "|"
-                + Span(Minutes(l.From, l.To), "小时", "分") + "|" + (l.To.Kilometres - l.From.Kilometres) + "公里|"));
+                + Span(Minutes(l.From, l.To), "小时", "分") + "|" + Kilometres(l.From, l.To) + "公里|"));
         }
 
         // A train's stops in the service's short codes; a value the timetable lacks is a lone '@'.
