@@ -128,12 +128,16 @@ namespace PhoneApp5
 
         void CardInfoUp_Completed(object sender, UploadStringCompletedEventArgs e)
         {
-            // On a failed request nothing is added, and the grid stays empty under the header.
+            // On a failed request nothing is added, and the error is shown over the empty grid.
             if (e.Error == null)
             {
                 TypeHandle.RailwayClass rc = new TypeHandle.RailwayClass();
                 rc.CheCiDetail(e.Result);
                 ListForData(rc.RailInfo);
+            }
+            else
+            {
+                MessageBox.Show("此操作出现错误！");
             }
         }
     }

@@ -222,9 +222,8 @@ namespace PhoneApp5
                 // Everything before the first '!' is the first leg; if '!' is missing or first,
                 // this is empty and no first-leg rows are shown.
                 string zhong = railway.StartToZhong(str);
-                // Removing the first-leg text leaves the separator and the second leg; a repeat of
-                // the same text later in the reply would also be removed.
-                str = str.Replace(zhong, null);
+                // Cutting the first-leg text off the front leaves the separator and the second leg.
+                str = str.Substring(zhong.Length);
                 railway.ZhongZhuanDetailBind(zhong);
                 // RailInfo is replaced on every parse call, so each leg's list must be read before
                 // the next parse.

@@ -36,9 +36,9 @@ namespace PhoneApp5.TypeHandle
             string subString = "";
             // Copies the text from just after "<tbody>" up to just before "</tbody>", one
             // character at a time.
-            for (int i = start + 7; i < last - 1; i++)
+            for (int i = start + 7; i < last; i++)
             {
-                subString += str[i + 1];
+                subString += str[i];
             }
             subString = subString.Replace("\n", null);
             subString = subString.Replace("\r", null);
@@ -64,9 +64,9 @@ namespace PhoneApp5.TypeHandle
             int start = str.IndexOf("<tbody>");
             int last = str.IndexOf("</tbody>");
             string subString = "";
-            for (int i = start + 7; i < last - 1; i++)
+            for (int i = start + 7; i < last; i++)
             {
-                subString += str[i + 1];
+                subString += str[i];
             }
             subString = subString.Replace("\n", null);
             subString = subString.Replace("\r", null);

@@ -152,6 +152,14 @@ namespace PhoneApp5.Tests
         }
 
         [Fact]
+        public void TransferDetailWithNoTrainOnTheFirstLegKeepsTheAppOpen()
+        {
+            Search("天津", "南京");
+            phone.App.RootFrame.Navigate(new Uri("/zDetail.xaml?start=上海&zhong=北京&end=济南", UriKind.Relative));
+            Assert.StartsWith("== /RailwayTicket.xaml\n", Do("back"));
+        }
+
+        [Fact]
         public void TrainDetailListsItsStopsWithTheCodesExpanded()
         {
             Search("北京", "上海");
