@@ -50,7 +50,7 @@ namespace PhoneApp5.TypeHandle
             // This link text becomes a marker that later parsing can spot.
             subString = subString.Replace("查余票并买票", "remove");
 
-            subString = subString = Regex.Replace(subString, @"</?tr[^>]*>", "", RegexOptions.IgnoreCase);
+            subString = Regex.Replace(subString, @"</?tr[^>]*>", "", RegexOptions.IgnoreCase);
             subString = Regex.Replace(subString, @"<img.*?src=(['""]?)(?<url>[^'"" ]+)(?=\1)[^>]*>", "", RegexOptions.IgnoreCase);
             subString = subString.Replace("<strong>", null);
             subString = Regex.Replace(subString, @"</?span[^>]*>", "", RegexOptions.IgnoreCase);
