@@ -154,8 +154,8 @@ namespace PhoneApp5
         {
             // A false return means RailInfo holds parsed records. True leads to the not-found
             // message.
-            bool xxul = railway.TicketInfo(html);
-            if (!xxul)
+            bool noResult = railway.TicketInfo(html);
+            if (!noResult)
             {
                 IList<string> railInfo = railway.RailInfo;
                 // Rows are rebuilt from zero so that the row index i passed below matches the i-th
@@ -275,8 +275,8 @@ namespace PhoneApp5
         private void Zhong(string html, RailwayClass railway)
         {
             // Same convention as TicketInfo: false means RailInfo has routes to show.
-            bool xxul = railway.zTicketInfo(html);        
-            if (!xxul)
+            bool noResult = railway.zTicketInfo(html);        
+            if (!noResult)
             {
                 IList<string> railInfo = railway.RailInfo;
                 this.searchResult.RowDefinitions.Clear();
@@ -377,13 +377,13 @@ namespace PhoneApp5
             col2_4.Width = GridLength.Auto;
             this.searchResult.ColumnDefinitions.Add(col2_4);
 
-            TextBlock textdeatil = new TextBlock();
-            textdeatil.Text = "\t详细时刻";
-            textdeatil.VerticalAlignment = VerticalAlignment.Center;
-            textdeatil.HorizontalAlignment = HorizontalAlignment.Center;
-            textdeatil.SetValue(Grid.ColumnProperty, 3);
-            textdeatil.SetValue(Grid.RowProperty, 0);
-            this.Params.Children.Add(textdeatil);
+            TextBlock textdetail = new TextBlock();
+            textdetail.Text = "\t详细时刻";
+            textdetail.VerticalAlignment = VerticalAlignment.Center;
+            textdetail.HorizontalAlignment = HorizontalAlignment.Center;
+            textdetail.SetValue(Grid.ColumnProperty, 3);
+            textdetail.SetValue(Grid.RowProperty, 0);
+            this.Params.Children.Add(textdetail);
         }
 
 
