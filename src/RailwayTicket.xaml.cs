@@ -287,14 +287,12 @@ namespace PhoneApp5
                     string fromstation = railInfo[i * 8 + 1];
                     string midstation = railInfo[i * 8 + 2];
                     string arrivestation = railInfo[i * 8 + 3];
-                    string function = railInfo[i * 8 + 4];
-                    string lucheng = railInfo[i * 8 + 5];
-                    string time = railInfo[i * 8 + 6];
+                    string lucheng = railInfo[i * 8 + 4];
+                    string time = railInfo[i * 8 + 5];
+                    string detail = railInfo[i * 8 + 6];
                     string link = railInfo[i * 8 + 7];
-                    // Arguments land one column over from the parameter names: the route goes in
-                    // column 0, function in column 1, lucheng in column 2 and time as the link
-                    // text in column 3.
-                    ZhongDataBind(fromstation + "\n" + midstation + "\n" + arrivestation, function, lucheng, time, link, i);
+                    // The route goes in column 0, under 方案.
+                    ZhongDataBind(fromstation + "\n" + midstation + "\n" + arrivestation, lucheng, time, detail, link, i);
                 }
                 msg.Height = 0;
                 msg.Margin = new Thickness(0, 0, 0, 0);
