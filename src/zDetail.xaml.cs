@@ -221,10 +221,10 @@ namespace PhoneApp5
                 
                 // Everything before the first '!' is the first leg; if '!' is missing or first,
                 // this is empty and no first-leg rows are shown.
-                string zhong = railway.StartToZhong(str);
+                string startToZhong = railway.StartToZhong(str);
                 // Cutting the first-leg text off the front leaves the separator and the second leg.
-                str = str.Substring(zhong.Length);
-                railway.ZhongZhuanDetailBind(zhong);
+                str = str.Substring(startToZhong.Length);
+                railway.ZhongZhuanDetailBind(startToZhong);
                 // RailInfo is replaced on every parse call, so each leg's list must be read before
                 // the next parse.
                 IList<string> zhonginfo = railway.RailInfo;
@@ -256,13 +256,13 @@ namespace PhoneApp5
             head.SetValue(Grid.RowProperty, 0);
             LayoutRoot.Children.Add(head);
 
-            TextBlock end = new TextBlock();
-            end.Text = _zhong + " 到 " + _end + " 如下:";
-            end.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-            end.VerticalAlignment = System.Windows.VerticalAlignment.Center;
-            end.TextAlignment = TextAlignment.Left; 
-            end.SetValue(Grid.RowProperty,3);
-            LayoutRoot.Children.Add(end);
+            TextBlock endHead = new TextBlock();
+            endHead.Text = _zhong + " 到 " + _end + " 如下:";
+            endHead.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+            endHead.VerticalAlignment = System.Windows.VerticalAlignment.Center;
+            endHead.TextAlignment = TextAlignment.Left; 
+            endHead.SetValue(Grid.RowProperty,3);
+            LayoutRoot.Children.Add(endHead);
         }
     }
 }
